@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
-using JSD100Lib.Connection;
 using JSD100Lib.Properties;
-using JSD100Lib.Source;
 
 namespace JSD100Lib.Model
 {
@@ -75,7 +73,7 @@ namespace JSD100Lib.Model
 
             // SPOSERVER3 boards take no channel name command, so the name is made read-only there.
             // On other boards it can be edited once the exchange has run.
-            if( this._auditorium.UnitControl.OutputBoard != DSP.CommandSet.OutputBoardVersions.SPOSERVER3 )
+            if( this._auditorium.UnitControl.OutputBoard != UnitControl.OutputBoards.Iosono )
             {
                 cmdString = "jsd100.sys.channel_name\t" + this.ChannelIdCode;
                 if( send )
@@ -94,7 +92,7 @@ namespace JSD100Lib.Model
             }
             // The trim follows the board type: other boards keep a separate trim for each EQ set,
             // while SPOSERVER3 keeps one output trim per channel.
-            if( this._auditorium.UnitControl.OutputBoard != DSP.CommandSet.OutputBoardVersions.SPOSERVER3 )
+            if( this._auditorium.UnitControl.OutputBoard != UnitControl.OutputBoards.Iosono )
             {
                 // One trim per EQ set is exchanged, so every EQSetType value costs one blocking
                 // round trip to the unit.
@@ -332,7 +330,7 @@ namespace JSD100Lib.Model
                     this.RaisePropertyChanged( "Name" );
                     // Editing the name sends no command on SPOSERVER3, matching the read-only rule
                     // set in ExchangeDeviceParams.
-                    if( !this._auditorium.Config.DeferUnitUpdate && this._auditorium.Connection.Connected && this._auditorium.UnitControl.OutputBoard != DSP.CommandSet.OutputBoardVersions.SPOSERVER3 )
+                    if( !this._auditorium.Config.DeferUnitUpdate && this._auditorium.Connection.Connected && this._auditorium.UnitControl.OutputBoard != UnitControl.OutputBoards.Iosono )
                     {
                         JSDDataSource.Instance.IOCP.DispatchJSDCommand( new JSDCommand( this._auditorium.Connection, String.Format( "jsd100.sys.channel_name\t{0}\t{1}", this.ChannelIdCode, this._name ) ) );
                     }
@@ -351,7 +349,7 @@ namespace JSD100Lib.Model
             {
                 // On SPOSERVER3 the cached value is used. On other boards the getter reads the
                 // selected EQ set from the config on every call and overwrites the cache.
-                if( this._auditorium.UnitControl.OutputBoard == DSP.CommandSet.OutputBoardVersions.SPOSERVER3 )
+                if( this._auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.Iosono )
                 {
                     return this._gain;
                 }
@@ -383,7 +381,7 @@ namespace JSD100Lib.Model
                         // ExchangeDeviceParams sends them.
                         if( !this._auditorium.Config.DeferUnitUpdate && this._auditorium.Connection.Connected )
                         {
-                            if( this._auditorium.UnitControl.OutputBoard == DSP.CommandSet.OutputBoardVersions.SPOSERVER3 )
+                            if( this._auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.Iosono )
                             {
                                 JSDDataSource.Instance.IOCP.DispatchJSDCommand( new JSDCommand( this._auditorium.Connection, String.Format( "jsd100.sys.output_trim\t{0}\t{1}", this.ChannelIdCode, this._unitValue.ToString() ) ) );
                             }
@@ -570,6 +568,7 @@ namespace JSD100Lib.Model
         // Each channel corresponds to a JSDCommand
         public enum Channels
         {
+            Invalid = 0,
             Left = 1,
             Center = 2,
             Right = 3,
@@ -583,7 +582,8 @@ namespace JSD100Lib.Model
             CH11 = 11,
             CH12 = 12,
             CH13 = 13,
-            CH14 = 14
+            CH14 = 14,
+            CNT = 15
         }
 
         private static class Const

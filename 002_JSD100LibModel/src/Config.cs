@@ -127,7 +127,7 @@ namespace JSD100Lib.Model
         static Config()
         {
             _powerOnFormats.Add(Format.Formats.LastSelected);
-            for (Format.Formats format = Format.Formats.FormatDig1; format <= Format.Formats.FormatInput5_1; format++)
+            for (Format.Formats format = Format.Formats.FormatDig1; format <= Format.Formats.FormatAnalog4; format++)
             {
                 _powerOnFormats.Add(format);
             }
@@ -141,7 +141,7 @@ namespace JSD100Lib.Model
 
             _powerOnFormat = Format.Formats.FormatAnalog2;
             _formats = new FormatCollection();
-            for (Format.Formats format = Format.Formats.FormatDig1; format <= Format.Formats.FormatInput5_1; format++)
+            for (Format.Formats format = Format.Formats.FormatDig1; format <= Format.Formats.FormatAnalog4; format++)
             {
                 Format f = new Format(format);
                 _formats.Add(f);

@@ -317,7 +317,7 @@ namespace JSD100Lib.Model
                                 // On AES/EBU, Mid and High are active for layouts not listed here;
                                 // Low and Ex are on only with the 13.1 triamp layout, already set
                                 // for Low above.
-                                if (this._auditorium.Config.ChannelConfig != Config.ChannelConfiguration.Chnls3_1 &&
+                                if (this._auditorium.Config.ChannelConfig != Config.ChannelConfiguration.Chnls5_1 &&
                                     this._auditorium.Config.ChannelConfig != Config.ChannelConfiguration.Chnls5_1Biamp &&
                                     this._auditorium.Config.ChannelConfig != Config.ChannelConfiguration.Chnls5_1Triamp &&
                                     this._auditorium.Config.ChannelConfig != Config.ChannelConfiguration.Ex &&
@@ -346,7 +346,7 @@ namespace JSD100Lib.Model
                                 // crossover in the 3.1, Stage, Ex or 13.1 layouts.
                                 if (band.Band != Crossover.Bands.Ex)
                                 {
-                                    if (this._auditorium.Config.ChannelConfig == Config.ChannelConfiguration.Chnls3_1 && mode == CrossoverCollection.CrossoverModes.NoXover
+                                    if (this._auditorium.Config.ChannelConfig == Config.ChannelConfiguration.Chnls5_1 && mode == CrossoverCollection.CrossoverModes.NoXover
                                         || this._auditorium.Config.ChannelConfig == Config.ChannelConfiguration.Stage && mode == CrossoverCollection.CrossoverModes.NoXover
                                         || this._auditorium.Config.ChannelConfig == Config.ChannelConfiguration.Ex && mode == CrossoverCollection.CrossoverModes.NoXover
                                         || this._auditorium.Config.ChannelConfig == Config.ChannelConfiguration.Chnls13_1 && mode == CrossoverCollection.CrossoverModes.NoXover)

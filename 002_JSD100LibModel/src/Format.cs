@@ -420,7 +420,7 @@ namespace JSD100Lib.Model
             }
             // Lc/Rc routing exists only when an output board is fitted, so the command is skipped
             // otherwise.
-            if (_auditorium.UnitControl.OutputBoard != UnitControl.OutputBoards.None)
+            if (_auditorium.UnitControl.OutputBoard != UnitControl.OutputBoards.Default)
             {
                 cmdstr = "jsd100.sys.lcrc_source" + "\t" + ((int)_format).ToString();
                 if (send)
@@ -1292,7 +1292,7 @@ namespace JSD100Lib.Model
                 }
                 else
                 {
-                    if (_auditorium.UnitControl.OutputBoard != UnitControl.OutputBoards.None)
+                    if (_auditorium.UnitControl.OutputBoard != UnitControl.OutputBoards.Default)
                     {
                         _eqSetNames[(int)_eqSet] = value;
                         RaisePropertyChanged("EQSetInputName");
@@ -1402,7 +1402,7 @@ namespace JSD100Lib.Model
         {
             get
             {
-                if (_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.None)
+                if (_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.Default)
                 {
                     return false;
                 }

@@ -151,7 +151,7 @@ namespace JSD100Lib.Model
                     // The device is only told of a change on a Jsd100 output board and only when
                     // the rounded unit value actually differs, so small edits that round to the
                     // same unit send nothing.
-                    if (_auditorium.UnitControl.OutputBoard == OutputBoardId.Jsd100 && _unitGain != _gain.ToUnitLong(1))
+                    if (_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.Default && _unitGain != _gain.ToUnitLong(1))
                     {
                         _unitGain = _gain.ToUnitLong(1);
                         // With DeferUnitUpdate set or no connection, the cached unit value is
@@ -175,7 +175,7 @@ namespace JSD100Lib.Model
                     _Q = value;
                     RaisePropertyChanged("Q");
                     // Same rule as Gain, with Q rounded to 2 decimals.
-                    if (_auditorium.UnitControl.OutputBoard == OutputBoardId.Jsd100 && _unitQ != _Q.ToUnitLong(2))
+                    if (_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.Default && _unitQ != _Q.ToUnitLong(2))
                     {
                         _unitQ = _Q.ToUnitLong(2);
                         if (!_auditorium.Config.DeferUnitUpdate && _auditorium.Connection.Connected)
@@ -197,7 +197,7 @@ namespace JSD100Lib.Model
                     _freq = value;
                     RaisePropertyChanged("Freq");
                     // Same rule as Gain, with frequency rounded to whole units.
-                    if (_auditorium.UnitControl.OutputBoard == OutputBoardId.Jsd100 && _unitFreq != Freq.ToUnitLong(0))
+                    if (_auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.Default && _unitFreq != Freq.ToUnitLong(0))
                     {
                         _unitFreq = Freq.ToUnitLong(0);
                         if (!_auditorium.Config.DeferUnitUpdate && _auditorium.Connection.Connected)
