@@ -12,18 +12,11 @@ namespace JSD100Lib.Model
     /// </summary>
     internal class JSDIOCP
     {
-        /// <summary>
-        /// Set by the first IOCP, which JSDDataSource makes in its static constructor before its
-        /// discoverers; tells UsbDeviceDiscovery that JSDDataSource exists without starting it.
-        /// </summary>
-        internal static bool Created;
-
         private readonly Queue<JSDCommand> _commands = new Queue<JSDCommand>();
         private volatile bool _destroyed;
 
         public JSDIOCP()
         {
-            Created = true;
             Thread worker = new Thread(Run);
             worker.Name = "JSDIOCP";
             worker.IsBackground = true;

@@ -28,14 +28,13 @@ namespace JSD100Lib.Model
         /// <summary>
         /// Looks for units once before returning, so a failing USB stack throws here. New devices
         /// take JSDDataSource's USB settings only when the list is JSDDataSource's own; a list of
-        /// another program (the IP tool's) keeps the device defaults, and JSDDataSource is not
-        /// started for it.
+        /// another program (the IP tool's) keeps the device defaults.
         /// </summary>
         public UsbDeviceDiscovery(ObservableCollection<UsbDevice> devices)
         {
             _devices = devices;
             _syncContext = SynchronizationContext.Current ?? new SynchronizationContext();
-            _dataSourceList = JSDIOCP.Created && devices == JSDDataSource.Instance.UsbDeviceList;
+            _dataSourceList = devices == JSDDataSource.Instance.UsbDeviceList;
             refreshUsbDeviceList();
             _timer = new Timer(state => refreshUsbDeviceList(), null, PollInterval, PollInterval);
         }
