@@ -388,7 +388,7 @@ namespace JSD100Lib.Model
                 {
                     newEQ.AssignAuditorium(auditorium);
 
-                    for (EQBand.Bands eqBand = EQBand.Bands._Bass; eqBand >= EQBand.Bands._HF; eqBand++)
+                    for (EQBand.Bands eqBand = EQBand.Bands._Bass; eqBand <= EQBand.Bands._HF; eqBand++)
                     {
                         if (auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.Iosono)
                             newEQ.Bands[(int)eqBand].BandEnable = false;
@@ -680,11 +680,11 @@ namespace JSD100Lib.Model
                     {
                         _serializingAuditorium = auditorium;
 
-                        byte[] JSDVer = new byte[6];
+                        byte[] JSDVer = new byte[16];
 
-                        stream.Read(JSDVer, 0, 6);
+                        stream.Read(JSDVer, 0, 16);
 
-                        String str = Encoding.Unicode.GetString(JSDVer, 0, 6);
+                        String str = Encoding.Unicode.GetString(JSDVer, 0, 16);
 
                         if (str == "TORNEVIO")
                         {
@@ -1061,7 +1061,7 @@ namespace JSD100Lib.Model
             else
             {
                 JSDDataSource.Instance.LogSystemMessage(String.Format(Resources.ParseResultFailed,
-                    cmd.Result[0], cmd.ToCommandString().TrimEnd('\r')));
+                    "", cmd.ToCommandString().TrimEnd('\r')));
             }
         }
 
@@ -1096,7 +1096,7 @@ namespace JSD100Lib.Model
 
         public void BackupWaitToComplete()
         {
-            while (_backupStart.WaitOne(_saveSettingsTimeout))
+            while (!_backupComplete.WaitOne(_saveSettingsTimeout))
             {
                 // wait for backup to complete
             }
@@ -1802,7 +1802,7 @@ namespace JSD100Lib.Model
             else
             {
                 JSDDataSource.Instance.LogSystemMessage(String.Format(Resources.ParseResultFailed,
-                    cmd.Result[0], cmd.ToCommandString().TrimEnd('\r')));
+                    "", cmd.ToCommandString().TrimEnd('\r')));
             }
         }
 
@@ -1817,7 +1817,7 @@ namespace JSD100Lib.Model
             else
             {
                 JSDDataSource.Instance.LogSystemMessage(String.Format(Resources.ParseResultFailed,
-                    cmd.Result[0], cmd.ToCommandString().TrimEnd('\r')));
+                    "", cmd.ToCommandString().TrimEnd('\r')));
             }
         }
 
@@ -1877,7 +1877,7 @@ namespace JSD100Lib.Model
             else
             {
                 JSDDataSource.Instance.LogSystemMessage(String.Format(Resources.ParseResultFailed,
-                    cmd.Result[0], cmd.ToCommandString().TrimEnd('\r')));
+                    "", cmd.ToCommandString().TrimEnd('\r')));
             }
         }
 
@@ -1915,7 +1915,7 @@ namespace JSD100Lib.Model
             else
             {
                 JSDDataSource.Instance.LogSystemMessage(String.Format(Resources.ParseResultFailed,
-                    cmd.Result[0], cmd.ToCommandString().TrimEnd('\r')));
+                    "", cmd.ToCommandString().TrimEnd('\r')));
             }
         }
 
@@ -1954,7 +1954,7 @@ namespace JSD100Lib.Model
             else
             {
                 JSDDataSource.Instance.LogSystemMessage(String.Format(Resources.ParseResultFailed,
-                    cmd.Result[0], cmd.ToCommandString().TrimEnd('\r')));
+                    "", cmd.ToCommandString().TrimEnd('\r')));
             }
         }
 

@@ -33,6 +33,8 @@ namespace JSD100Lib.Model
 
         private static readonly string[] LcRcSources = { "ch7_8", "lrc", "lrc_lp", "silent" };
 
+        private static readonly string[] OutputBoards = { "none", "analog8", "analog16", "aes", "iosono", "cb4p8ax" };
+
         /// <summary>
         /// Returns the index of the reply in the table, or -1 after logging a reply that is not
         /// in it.
@@ -227,6 +229,19 @@ namespace JSD100Lib.Model
         {
             int index = FromDeviceString(LcRcSources, reply, cmd);
             return index < 0 ? Format.LcRcSources.L_R_C : (Format.LcRcSources)index;
+        }
+
+        #endregion
+
+        #region Output Board
+
+        /// <summary>
+        /// An unknown reply counts as no output board.
+        /// </summary>
+        public static UnitControl.OutputBoards FromOutputBoard(this string reply, JSDCommand cmd)
+        {
+            int index = FromDeviceString(OutputBoards, reply, cmd);
+            return index < 0 ? UnitControl.OutputBoards.Default : (UnitControl.OutputBoards)index;
         }
 
         #endregion
