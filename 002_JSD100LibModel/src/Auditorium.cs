@@ -387,13 +387,12 @@ namespace JSD100Lib.Model
             {
                 if (_config == null)
                 {
-                    Config config = File.Exists(ConfigFilePath) ? Config.Load(ConfigFilePath, this) : null;
-                    if (config == null)
-                    {
-                        config = Config.New(ConfigFilePath, this);
-                        config.AssignAuditorium(this);
-                    }
-                    _config = config;
+                    // Parts of a configuration ask the auditorium for its configuration while
+                    // they are assigned to it, so a new one is in place before the file is read.
+                    _config = Config.New(ConfigFilePath, this);
+                    _config.AssignAuditorium(this);
+                    if (File.Exists(ConfigFilePath))
+                        OpenConfig(ConfigFilePath);
                 }
                 return _config;
             }
