@@ -129,7 +129,7 @@ namespace JSD100Lib.Model
         private string ConnectionMessage(string net, string usb, string serial)
         {
             if (_connection is UsbDevice)
-                return String.Format(usb, _connection);
+                return String.Format(usb, ((UsbDevice)_connection).Port);
             if (_connection is SerialDevice)
                 return serial;
             return net;
