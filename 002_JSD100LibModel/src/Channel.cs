@@ -15,7 +15,7 @@ namespace JSD100Lib.Model
         /// with these initializers. The auditorium must be assigned again.
         /// </summary>
         [NonSerialized()] private bool _generatorActive = false;
-        [NonSerialized()] private string[] DefaultName = new string[] { "Left", "Center", "Right", "LFE", "Lc", "Rc", "Ls", "Rs", "Lrs", "Rrs", "CH9", "CH10", "CH13", "CH14" };
+        [NonSerialized()] private string[] DefaultName = new string[] { "Left", "Center", "Right", "LFE", "Lc", "Rc", "Ls", "Rs", "Lrs", "Rrs", "CH11", "CH12", "CH13", "CH14" };
         [NonSerialized()] private bool _NameReadOnly = true;
 // ------------ Seqialized configurations
         private Channels _channel;
@@ -537,7 +537,7 @@ namespace JSD100Lib.Model
         /// </summary>
         public void SetDefault( Channels channel )
         {
-            string[] defaultNames = new string[] { "Left", "Center", "Right", "LFE", "Lc", "Rc", "Ls", "Rs", "Lrs", "Rrs", "CH9", "CH10", "CH13", "CH14" };
+            string[] defaultNames = new string[] { "Left", "Center", "Right", "LFE", "Lc", "Rc", "Ls", "Rs", "Lrs", "Rrs", "CH11", "CH12", "CH13", "CH14" };
             this._channel = channel;
             this._active = true;
             this._name = defaultNames[ (int)channel - 1 ];

@@ -1,4 +1,5 @@
 using System;
+using JSD100Lib.Properties;
 
 namespace JSD100Lib.Model
 {
@@ -18,6 +19,14 @@ namespace JSD100Lib.Model
             public const int MidBand = 1;
             public const int HighBand = 2;
         }
+
+        // Accepted unit forms of a reply: 0 to 20000 Hz, -24 to 12 dB, Q up to 10, delay up to
+        // 200 ms. Sections a band does not use keep frequency and Q 0 (see Crossover's defaults).
+        private const long MaxFreq = 2000000;
+        private const long MinGain = -2400;
+        private const long MaxGain = 1200;
+        private const long MaxQ = 1000;
+        private const long MaxDelay = 20000;
 
         [NonSerialized()]
         private Auditorium _auditorium;
@@ -66,14 +75,91 @@ namespace JSD100Lib.Model
             _auditorium = auditorium;
         }
 
+        /// <summary>
+        /// Sends or reads back every value of the band, on the same boards as the channel's
+        /// high-pass filter; on any other board it does nothing.
+        /// </summary>
         public void ExchangeDeviceParams(bool send)
         {
-            throw new NotImplementedException();
+            if (_auditorium.UnitControl.OutputBoard != UnitControl.OutputBoards.Analog8 &&
+                _auditorium.UnitControl.OutputBoard != UnitControl.OutputBoards.Analog16 &&
+                _auditorium.UnitControl.OutputBoard != UnitControl.OutputBoards.AES_EBU)
+                return;
+
+            HPFreq = (int)Exchange(send, "hpf", _hPFreq, 0, 0, MaxFreq);
+            LPFreq = (int)Exchange(send, "lpf", _lPFreq, 0, 0, MaxFreq);
+            Gain = Exchange(send, "gain", _gain, 1, MinGain, MaxGain);
+            Delay = Exchange(send, "delay", _delay, 2, 0, MaxDelay);
+            PEQFreq_1 = (int)Exchange(send, "peq1f", _pEQFreq_1, 0, 0, MaxFreq);
+            PEQQ_1 = Exchange(send, "peq1q", _pEQQ_1, 2, 0, MaxQ);
+            PEQGain_1 = Exchange(send, "peq1g", _pEQGain_1, 1, MinGain, MaxGain);
+            PEQFreq_2 = (int)Exchange(send, "peq2f", _pEQFreq_2, 0, 0, MaxFreq);
+            PEQQ_2 = Exchange(send, "peq2q", _pEQQ_2, 2, 0, MaxQ);
+            PEQGain_2 = Exchange(send, "peq2g", _pEQGain_2, 1, MinGain, MaxGain);
+            PEQFreq_3 = (int)Exchange(send, "peq3f", _pEQFreq_3, 0, 0, MaxFreq);
+            PEQQ_3 = Exchange(send, "peq3q", _pEQQ_3, 2, 0, MaxQ);
+            PEQGain_3 = Exchange(send, "peq3g", _pEQGain_3, 1, MinGain, MaxGain);
+            SEQFreq = (int)Exchange(send, "seqf", _sEQFreq, 0, 0, MaxFreq);
+            SEQGain = Exchange(send, "seqg", _sEQGain, 1, MinGain, MaxGain);
+            HEQFreq = (int)Exchange(send, "heqf", _hEQFreq, 0, 0, MaxFreq);
+            HEQGain = Exchange(send, "heqg", _hEQGain, 1, MinGain, MaxGain);
         }
 
+        /// <summary>
+        /// For the LFE low band on a unit with no output board. Crossover.CrossoverMode clears
+        /// every filter and EQ enable of the LFE bands (its low-pass runs through the LFE
+        /// parametric EQ), so only the gain and the delay take effect.
+        /// </summary>
         public void ExchangeLFEParams(bool send)
         {
-            throw new NotImplementedException();
+            Gain = Exchange(send, "gain", _gain, 1, MinGain, MaxGain);
+            Delay = Exchange(send, "delay", _delay, 2, 0, MaxDelay);
+        }
+
+        /// <summary>
+        /// Sends the value in unit form, or with send false queries it. Returns the value the unit
+        /// reported, or the given one when sending, when no reply came, or when the reply does not
+        /// parse or lies outside min..max (unit form), which is logged.
+        /// </summary>
+        private double Exchange(bool send, string parameter, double value, int decimals, long min, long max)
+        {
+            string command = XofilterCommand(parameter);
+            if (send)
+                command += "\t" + value.ToUnitLong(decimals).ToString();
+            JSDCommand cmd = new JSDCommand(_auditorium.Connection, command);
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (cmd.WaitForResponse() && !send && cmd.Result.Count == 1)
+            {
+                long reply;
+                if (long.TryParse(cmd.Result[0].Trim(), out reply) && reply >= min && reply <= max)
+                    return reply.FromUnitLong();
+                JSDDataSource.Instance.LogSystemMessage(String.Format(Resources.ParseResultFailed,
+                    cmd.Result[0], cmd.ToCommandString().TrimEnd('\r')));
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// Nothing is sent before AssignAuditorium, while updates are deferred, or while
+        /// disconnected. No response is awaited.
+        /// </summary>
+        private void Send(string parameter, double value, int decimals)
+        {
+            if (_auditorium == null)
+                return;
+
+            if (!_auditorium.Config.DeferUnitUpdate && _auditorium.Connection.Connected)
+                JSDDataSource.Instance.IOCP.DispatchJSDCommand(new JSDCommand(_auditorium.Connection,
+                    XofilterCommand(parameter) + "\t" + value.ToUnitLong(decimals).ToString()));
+        }
+
+        /// <summary>
+        /// The band's filter index is its band number, 0 to 3; the high-pass filter uses 16.
+        /// </summary>
+        private string XofilterCommand(string parameter)
+        {
+            string code = _auditorium.Config.ChannelsCol[(int)_channel - 1].ChannelIdCode;
+            return String.Format("jsd100.sys.xofilter\t{0}\t{1}\t{2}", code, ((int)_band).ToString(), parameter);
         }
 
         #region Properties
@@ -250,6 +336,7 @@ namespace JSD100Lib.Model
                 if (value != _hPFreq)
                 {
                     _hPFreq = value;
+                    Send("hpf", _hPFreq, 0);
                     RaisePropertyChanged("HPFreq");
                 }
             }
@@ -263,6 +350,7 @@ namespace JSD100Lib.Model
                 if (value != _lPFreq)
                 {
                     _lPFreq = value;
+                    Send("lpf", _lPFreq, 0);
                     RaisePropertyChanged("LPFreq");
                 }
             }
@@ -276,6 +364,7 @@ namespace JSD100Lib.Model
                 if (value != _pEQFreq_1)
                 {
                     _pEQFreq_1 = value;
+                    Send("peq1f", _pEQFreq_1, 0);
                     RaisePropertyChanged("PEQFreq_1");
                 }
             }
@@ -289,6 +378,7 @@ namespace JSD100Lib.Model
                 if (value != _pEQFreq_2)
                 {
                     _pEQFreq_2 = value;
+                    Send("peq2f", _pEQFreq_2, 0);
                     RaisePropertyChanged("PEQFreq_2");
                 }
             }
@@ -302,6 +392,7 @@ namespace JSD100Lib.Model
                 if (value != _pEQFreq_3)
                 {
                     _pEQFreq_3 = value;
+                    Send("peq3f", _pEQFreq_3, 0);
                     RaisePropertyChanged("PEQFreq_3");
                 }
             }
@@ -315,6 +406,7 @@ namespace JSD100Lib.Model
                 if (value != _sEQFreq)
                 {
                     _sEQFreq = value;
+                    Send("seqf", _sEQFreq, 0);
                     RaisePropertyChanged("SEQFreq");
                 }
             }
@@ -328,6 +420,7 @@ namespace JSD100Lib.Model
                 if (value != _hEQFreq)
                 {
                     _hEQFreq = value;
+                    Send("heqf", _hEQFreq, 0);
                     RaisePropertyChanged("HEQFreq");
                 }
             }
@@ -341,6 +434,7 @@ namespace JSD100Lib.Model
                 if (value != _gain)
                 {
                     _gain = value;
+                    Send("gain", _gain, 1);
                     RaisePropertyChanged("Gain");
                 }
             }
@@ -354,6 +448,7 @@ namespace JSD100Lib.Model
                 if (value != _delay)
                 {
                     _delay = value;
+                    Send("delay", _delay, 2);
                     RaisePropertyChanged("Delay");
                 }
             }
@@ -367,6 +462,7 @@ namespace JSD100Lib.Model
                 if (value != _pEQQ_1)
                 {
                     _pEQQ_1 = value;
+                    Send("peq1q", _pEQQ_1, 2);
                     RaisePropertyChanged("PEQQ_1");
                 }
             }
@@ -380,6 +476,7 @@ namespace JSD100Lib.Model
                 if (value != _pEQQ_2)
                 {
                     _pEQQ_2 = value;
+                    Send("peq2q", _pEQQ_2, 2);
                     RaisePropertyChanged("PEQQ_2");
                 }
             }
@@ -393,6 +490,7 @@ namespace JSD100Lib.Model
                 if (value != _pEQQ_3)
                 {
                     _pEQQ_3 = value;
+                    Send("peq3q", _pEQQ_3, 2);
                     RaisePropertyChanged("PEQQ_3");
                 }
             }
@@ -406,6 +504,7 @@ namespace JSD100Lib.Model
                 if (value != _pEQGain_1)
                 {
                     _pEQGain_1 = value;
+                    Send("peq1g", _pEQGain_1, 1);
                     RaisePropertyChanged("PEQGain_1");
                 }
             }
@@ -419,6 +518,7 @@ namespace JSD100Lib.Model
                 if (value != _pEQGain_2)
                 {
                     _pEQGain_2 = value;
+                    Send("peq2g", _pEQGain_2, 1);
                     RaisePropertyChanged("PEQGain_2");
                 }
             }
@@ -432,6 +532,7 @@ namespace JSD100Lib.Model
                 if (value != _pEQGain_3)
                 {
                     _pEQGain_3 = value;
+                    Send("peq3g", _pEQGain_3, 1);
                     RaisePropertyChanged("PEQGain_3");
                 }
             }
@@ -445,6 +546,7 @@ namespace JSD100Lib.Model
                 if (value != _sEQGain)
                 {
                     _sEQGain = value;
+                    Send("seqg", _sEQGain, 1);
                     RaisePropertyChanged("SEQGain");
                 }
             }
@@ -458,6 +560,7 @@ namespace JSD100Lib.Model
                 if (value != _hEQGain)
                 {
                     _hEQGain = value;
+                    Send("heqg", _hEQGain, 1);
                     RaisePropertyChanged("HEQGain");
                 }
             }

@@ -41,24 +41,97 @@ namespace JSD100Lib.Model
             _lfeParametric = new ParametricEQ(set, channel);
         }
 
+        /// <summary>
+        /// The LFE parametric EQ gets the auditorium too, since its setters read it.
+        /// </summary>
         internal void AssignAuditorium(Auditorium auditorium)
         {
             _auditorium = auditorium;
+            _lfeParametric.AssignAuditorium(auditorium);
         }
 
+        /// <summary>
+        /// Sends or reads back every band of this set and channel; the LFE channel also exchanges
+        /// its parametric EQ, which the unit takes only when it has no output board.
+        /// </summary>
         public void ExchangeDeviceParams(bool send)
         {
-            throw new NotImplementedException();
+            foreach (EQBand band in _bands)
+            {
+                ExchangeBand(band, send);
+            }
+            if (_channel.ChannelId == Channel.Channels.LFE &&
+                _auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.Default)
+                _lfeParametric.ExchangeDeviceParams(send);
         }
 
+        /// <summary>
+        /// Iosono boards take no EQ, so their bands are disabled.
+        /// </summary>
         public void BandsEnable()
         {
-            throw new NotImplementedException();
+            foreach (EQBand band in _bands)
+            {
+                band.BandEnable = _auditorium.UnitControl.OutputBoard != UnitControl.OutputBoards.Iosono;
+            }
         }
 
+        /// <summary>
+        /// Bit 0 marks the channel EQs as changed (the unit sets it, with bits 2 and 17, after a
+        /// layout change). Only the EQs that Config.ExchangeDeviceParams exchanges are read: none
+        /// on an Iosono board, and only the unit's channels. The first band with no reply ends
+        /// the update.
+        /// </summary>
         internal void UpdateDelta(long delta)
         {
-            throw new NotImplementedException();
+            long NEWEQ = 1L << 0;
+            if ((delta & NEWEQ) == 0 ||
+                _auditorium.UnitControl.OutputBoard == UnitControl.OutputBoards.Iosono ||
+                (int)_channel.ChannelId > _auditorium.UnitControl.UnitChannels)
+                return;
+
+            foreach (EQBand band in _bands)
+            {
+                if (!ExchangeBand(band, false))
+                    return;
+            }
+        }
+
+        /// <summary>
+        /// Sends a changed band value; nothing goes out before AssignAuditorium, while updates are
+        /// deferred or while disconnected. No response is awaited.
+        /// </summary>
+        internal void SendBand(EQBand band)
+        {
+            if (_auditorium == null)
+                return;
+
+            if (!_auditorium.Config.DeferUnitUpdate && _auditorium.Connection.Connected)
+                JSDDataSource.Instance.IOCP.DispatchJSDCommand(new JSDCommand(_auditorium.Connection,
+                    BandCommand(band) + "\t" + band.UnitValue.ToString()));
+        }
+
+        /// <summary>
+        /// Returns false when the unit did not answer.
+        /// </summary>
+        private bool ExchangeBand(EQBand band, bool send)
+        {
+            string cmdString = BandCommand(band);
+            if (send)
+                cmdString += "\t" + band.UnitValue.ToString();
+            JSDCommand cmd = new JSDCommand(_auditorium.Connection, cmdString);
+            JSDDataSource.Instance.IOCP.DispatchJSDCommand(cmd);
+            if (!cmd.WaitForResponse())
+                return false;
+            if (!send)
+                band.GetValueResp(cmd);
+            return true;
+        }
+
+        private string BandCommand(EQBand band)
+        {
+            return String.Format("jsd100.sys.eq_band\t{0}\t{1}\t{2}", ((int)_set).ToString(),
+                _channel.ChannelIdCode, ((int)band.Band).ToString());
         }
 
         public ObservableCollection<EQBand> Bands

@@ -1,4 +1,5 @@
 using System;
+using JSD100Lib.Properties;
 
 namespace JSD100Lib.Model
 {
@@ -33,6 +34,35 @@ namespace JSD100Lib.Model
             _bandEnable = true;
         }
 
+        /// <summary>
+        /// The unit form the band is sent in: the high band's frequency in whole Hz, every other
+        /// band's gain in tenths of a dB.
+        /// </summary>
+        internal long UnitValue
+        {
+            get { return _band == Bands._HF ? _value.ToUnitLong(0) : _value.ToUnitLong(1); }
+        }
+
+        /// <summary>
+        /// Accepts 0 to 20000 Hz for the high band and -24 to 12 dB for the others. A reply that
+        /// does not parse or lies outside is logged and the value kept; a good one is stored
+        /// without being sent back.
+        /// </summary>
+        internal void GetValueResp(JSDCommand cmd)
+        {
+            long value;
+            long min = _band == Bands._HF ? 0L : -2400L;
+            long max = _band == Bands._HF ? 2000000L : 1200L;
+            if (!long.TryParse(cmd.Result[0].Trim(), out value) || value < min || value > max)
+            {
+                JSDDataSource.Instance.LogSystemMessage(String.Format(Resources.ParseResultFailed,
+                    cmd.Result[0], cmd.ToCommandString().TrimEnd('\r')));
+                return;
+            }
+            _value = value.FromUnitLong();
+            RaisePropertyChanged("Value");
+        }
+
         public Bands Band
         {
             get { return _band; }
@@ -46,6 +76,7 @@ namespace JSD100Lib.Model
                 if (value != _value)
                 {
                     _value = value;
+                    _eq.SendBand(this);
                     RaisePropertyChanged("Value");
                 }
             }
