@@ -571,11 +571,6 @@ namespace JSD100SetIP
             string rx = null;
             usbDevice.Read(ref rx);
 
-            // The device replies with its time in epoch seconds, which is turned back into a date
-            // for display.
-            elapsedSecs = System.Convert.ToDouble(rx);
-            DateTime s = new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(elapsedSecs);
-
             // A reply shorter than three characters is treated as a failure.
             if (rx.Length < 3)
             {
@@ -584,6 +579,11 @@ namespace JSD100SetIP
             }
             else
             {
+                // The device replies with its time in epoch seconds, which is turned back into a date
+                // for display.
+                elapsedSecs = System.Convert.ToDouble(rx);
+                DateTime s = new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(elapsedSecs);
+
                 TestResultTxtBlk.Foreground = Brushes.Blue;
                 TestResultTxtBlk.Text = "UTC: " + s.ToString("G");
             }

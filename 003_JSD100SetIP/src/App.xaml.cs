@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace JSD100SetIP
+{
+    public partial class App : Application
+    {
+    }
+}
