@@ -2,8 +2,8 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
 using JSD100Lib.Model;
-using JSD100Lib.Model.Config;
-using JSD100Lib.Model.UnitControl;
+using static JSD100Lib.Model.Config;
+using static JSD100Lib.Model.UnitControl;
 
 namespace JSD100.UI
 {
@@ -40,12 +40,12 @@ namespace JSD100.UI
         /// </summary>
         public bool Channels5_1
         {
-            get { return _channelConfig == ChannelConfiguration.FiveOneStandard; }
+            get { return _channelConfig == ChannelConfiguration.Chnls5_1; }
             set
             {
                 if (value)
                 {
-                    _channelConfig = ChannelConfiguration.FiveOneStandard;
+                    _channelConfig = ChannelConfiguration.Chnls5_1;
                     UpdateMenuSelection();
                 }
             }
@@ -53,12 +53,12 @@ namespace JSD100.UI
 
         public bool StageChannels
         {
-            get { return _channelConfig == ChannelConfiguration.FiveOneStandardStage; }
+            get { return _channelConfig == ChannelConfiguration.Stage; }
             set
             {
                 if (value)
                 {
-                    _channelConfig = ChannelConfiguration.FiveOneStandardStage;
+                    _channelConfig = ChannelConfiguration.Stage;
                     UpdateMenuSelection();
                 }
             }
@@ -66,12 +66,12 @@ namespace JSD100.UI
 
         public bool ExChannels
         {
-            get { return _channelConfig == ChannelConfiguration.FiveOneStandardEx; }
+            get { return _channelConfig == ChannelConfiguration.Ex; }
             set
             {
                 if (value)
                 {
-                    _channelConfig = ChannelConfiguration.FiveOneStandardEx;
+                    _channelConfig = ChannelConfiguration.Ex;
                     UpdateMenuSelection();
                 }
             }
@@ -79,12 +79,12 @@ namespace JSD100.UI
 
         public bool Channels5_1Biamp
         {
-            get { return _channelConfig == ChannelConfiguration.FiveOneBiamp; }
+            get { return _channelConfig == ChannelConfiguration.Chnls5_1Biamp; }
             set
             {
                 if (value)
                 {
-                    _channelConfig = ChannelConfiguration.FiveOneBiamp;
+                    _channelConfig = ChannelConfiguration.Chnls5_1Biamp;
                     UpdateMenuSelection();
                 }
             }
@@ -92,12 +92,12 @@ namespace JSD100.UI
 
         public bool Channels5_1Triamp
         {
-            get { return _channelConfig == ChannelConfiguration.FiveOneTriamp; }
+            get { return _channelConfig == ChannelConfiguration.Chnls5_1Triamp; }
             set
             {
                 if (value)
                 {
-                    _channelConfig = ChannelConfiguration.FiveOneTriamp;
+                    _channelConfig = ChannelConfiguration.Chnls5_1Triamp;
                     UpdateMenuSelection();
                 }
             }
@@ -105,12 +105,12 @@ namespace JSD100.UI
 
         public bool Channels7_1BiampStage
         {
-            get { return _channelConfig == ChannelConfiguration.FiveOneBiampStage; }
+            get { return _channelConfig == ChannelConfiguration.Chnls7_1BiampStage; }
             set
             {
                 if (value)
                 {
-                    _channelConfig = ChannelConfiguration.FiveOneBiampStage;
+                    _channelConfig = ChannelConfiguration.Chnls7_1BiampStage;
                     UpdateMenuSelection();
                 }
             }
@@ -118,12 +118,12 @@ namespace JSD100.UI
 
         public bool Channels7_1TriampStage
         {
-            get { return _channelConfig == ChannelConfiguration.FiveOneTriampStage; }
+            get { return _channelConfig == ChannelConfiguration.Chnls7_1TriampStage; }
             set
             {
                 if (value)
                 {
-                    _channelConfig = ChannelConfiguration.FiveOneTriampStage;
+                    _channelConfig = ChannelConfiguration.Chnls7_1TriampStage;
                     UpdateMenuSelection();
                 }
             }
@@ -131,12 +131,12 @@ namespace JSD100.UI
 
         public bool Channels17_1BiampEx
         {
-            get { return _channelConfig == ChannelConfiguration.FiveOneBiampEx17_1; }
+            get { return _channelConfig == ChannelConfiguration.Chnls7_1BiampEx; }
             set
             {
                 if (value)
                 {
-                    _channelConfig = ChannelConfiguration.FiveOneBiampEx17_1;
+                    _channelConfig = ChannelConfiguration.Chnls7_1BiampEx;
                     UpdateMenuSelection();
                 }
             }
@@ -144,12 +144,12 @@ namespace JSD100.UI
 
         public bool Channels17_1TriampEx
         {
-            get { return _channelConfig == ChannelConfiguration.FiveOneTriampEx17_1; }
+            get { return _channelConfig == ChannelConfiguration.Chnls7_1TriampEx; }
             set
             {
                 if (value)
                 {
-                    _channelConfig = ChannelConfiguration.FiveOneTriampEx17_1;
+                    _channelConfig = ChannelConfiguration.Chnls7_1TriampEx;
                     UpdateMenuSelection();
                 }
             }
@@ -157,12 +157,12 @@ namespace JSD100.UI
 
         public bool Channels13_1
         {
-            get { return _channelConfig == ChannelConfiguration.FiveOneFour; }
+            get { return _channelConfig == ChannelConfiguration.Chnls13_1; }
             set
             {
                 if (value)
                 {
-                    _channelConfig = ChannelConfiguration.FiveOneFour;
+                    _channelConfig = ChannelConfiguration.Chnls13_1;
                     UpdateMenuSelection();
                 }
             }
@@ -170,12 +170,12 @@ namespace JSD100.UI
 
         public bool Channels13_1Biamp
         {
-            get { return _channelConfig == ChannelConfiguration.FiveOneFourBiamp; }
+            get { return _channelConfig == ChannelConfiguration.Chnls13_1Biamp; }
             set
             {
                 if (value)
                 {
-                    _channelConfig = ChannelConfiguration.FiveOneFourBiamp;
+                    _channelConfig = ChannelConfiguration.Chnls13_1Biamp;
                     UpdateMenuSelection();
                 }
             }
@@ -183,12 +183,12 @@ namespace JSD100.UI
 
         public bool Channels13_1Triamp
         {
-            get { return _channelConfig == ChannelConfiguration.FiveOneFourTriamp; }
+            get { return _channelConfig == ChannelConfiguration.Chnls13_1Triamp; }
             set
             {
                 if (value)
                 {
-                    _channelConfig = ChannelConfiguration.FiveOneFourTriamp;
+                    _channelConfig = ChannelConfiguration.Chnls13_1Triamp;
                     UpdateMenuSelection();
                 }
             }
@@ -222,10 +222,10 @@ namespace JSD100.UI
         {
             get
             {
-                if ((_auditorium.UnitControl.OutputBoard == OutputBoards.CB4P8AN) ||
+                if ((_auditorium.UnitControl.OutputBoard == OutputBoards.Analog8) ||
                     (_auditorium.UnitControl.OutputBoard == OutputBoards.CB4P8AX) ||
-                    (_auditorium.UnitControl.OutputBoard == OutputBoards.CB4PAN) ||
-                    (_auditorium.UnitControl.OutputBoard == OutputBoards.CB4PAX))
+                    (_auditorium.UnitControl.OutputBoard == OutputBoards.Analog16) ||
+                    (_auditorium.UnitControl.OutputBoard == OutputBoards.AES_EBU))
                 {
                     return Visibility.Visible;
                 }
@@ -237,15 +237,15 @@ namespace JSD100.UI
         }
 
         /// <summary>
-        /// Same boards as Analog8_Present, except CB4P8AN.
+        /// Same boards as Analog8_Present, except Analog8.
         /// </summary>
         public Visibility Analog16_Present
         {
             get
             {
                 if ((_auditorium.UnitControl.OutputBoard == OutputBoards.CB4P8AX) ||
-                    (_auditorium.UnitControl.OutputBoard == OutputBoards.CB4PAN) ||
-                    (_auditorium.UnitControl.OutputBoard == OutputBoards.CB4PAX))
+                    (_auditorium.UnitControl.OutputBoard == OutputBoards.Analog16) ||
+                    (_auditorium.UnitControl.OutputBoard == OutputBoards.AES_EBU))
                 {
                     return Visibility.Visible;
                 }
@@ -257,14 +257,14 @@ namespace JSD100.UI
         }
 
         /// <summary>
-        /// Crossover layouts need CB4P8AX or CB4PAX; the two variants below need CB4PAX alone.
+        /// Crossover layouts need CB4P8AX or AES_EBU; the two variants below need AES_EBU alone.
         /// </summary>
         public Visibility Xcrossover_Present
         {
             get
             {
                 if ((_auditorium.UnitControl.OutputBoard == OutputBoards.CB4P8AX) ||
-                    (_auditorium.UnitControl.OutputBoard == OutputBoards.CB4PAX))
+                    (_auditorium.UnitControl.OutputBoard == OutputBoards.AES_EBU))
                     return Visibility.Visible;
                 else
                     return Visibility.Collapsed;
@@ -275,7 +275,7 @@ namespace JSD100.UI
         {
             get
             {
-                if (_auditorium.UnitControl.OutputBoard == OutputBoards.CB4PAX)
+                if (_auditorium.UnitControl.OutputBoard == OutputBoards.AES_EBU)
                     return Visibility.Visible;
                 else
                     return Visibility.Collapsed;
@@ -286,7 +286,7 @@ namespace JSD100.UI
         {
             get
             {
-                if (_auditorium.UnitControl.OutputBoard == OutputBoards.CB4PAX)
+                if (_auditorium.UnitControl.OutputBoard == OutputBoards.AES_EBU)
                     return Visibility.Visible;
                 else
                     return Visibility.Collapsed;

@@ -192,19 +192,11 @@ namespace JSD100.DefaultSkin.Views
         #endregion
 
         /// <summary>
-        /// Inverts the check state. A null (indeterminate) state is not equal to false, so it ends
-        /// up false.
+        /// Sends the NTP server address as typed to the unit.
         /// </summary>
-        void DstObservedClick(object sender, RoutedEventArgs e)
+        private void OnNtpSetBtn(object sender, RoutedEventArgs e)
         {
-            if (this.DstObservedCheckBox.IsChecked == false)
-            {
-                this.DstObservedCheckBox.IsChecked = true;
-            }
-            else
-            {
-                this.DstObservedCheckBox.IsChecked = false;
-            }
+            ((Auditorium)DataContext).Config.SetNtpAddress();
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace JSD100.DefaultSkin.Views
     public partial class ComponentInfoPanel : UserControl
     {
         /// <summary>
-        /// The XAML holds only an empty Grid, so loading it is all the constructor does.
+        /// Only loads the XAML; the panel shows the ComponentInfo it is given as DataContext.
         /// </summary>
         public ComponentInfoPanel()
         {

@@ -3,7 +3,6 @@ using System.Windows;
 using System;
 using JSD100.Properties;
 using JSD100Lib.Model;
-using JSD100Lib.AVN;
 using JSD100.DefaultSkin.Dialogs;
 
 namespace JSD100.DefaultSkin.Views
@@ -31,10 +30,10 @@ namespace JSD100.DefaultSkin.Views
             // dereference null.
             _config = DataContext as Config;
 
-            if (_config.CrossoverCol.CrossoverMode == CrossoverCollection.CrossoverModes.BiAmp)
+            if (_config.CrossoverCol.CrossoverMode == CrossoverCollection.CrossoverModes.Biamp)
             {
                 // The resource folder is appended straight after the documents path, so it has to
-                // start with a backslash. Any mode other than BiAmp loads the triamp default.
+                // start with a backslash. Any mode other than Biamp loads the triamp default.
                 _config.SpkrLibFilePathName = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + Properties.Resources.SpeakerFolderBiamp + "\\BiampDefault.ini";
             }
             else
@@ -47,9 +46,9 @@ namespace JSD100.DefaultSkin.Views
 
             DestinationChnlList.ItemsSource = _config.CrossoverCol;
 
-            // Channel ids below L_R map to list index id - 1, so id 3 selects the third crossover.
-            // Invalid, L_R and later ids select nothing and leave OK disabled.
-            if (tmp != Channel.Channels.Invalid && tmp < Channel.Channels.L_R)
+            // Channel ids below BSL map to list index id - 1, so id 3 selects the third crossover.
+            // Invalid, BSL and later ids select nothing and leave OK disabled.
+            if (tmp != Channel.Channels.Invalid && tmp < Channel.Channels.BSL)
             {
                 DestinationChnlList.SelectedIndex = (int)tmp - 1;
                 this.OkBtn.IsEnabled = true;

@@ -6,6 +6,7 @@ using System.Windows.Data;
 
 
 using JSD100Lib.Model;
+using JSD100.DefaultSkin.Dialogs;
 
 
 namespace JSD100.DefaultSkin.Views {
@@ -62,15 +63,13 @@ namespace JSD100.DefaultSkin.Views {
             _eq = _config.SelectedEQ;
 
             //set up the Source channel selection list
-            sourceChannelSelectList.DataContext = this;
-
             _eqCopySourceChannels = new ChannelCollection();
-            // Channels are listed in enum order from F3L8s to Music, so list index = ChannelId -
-            // 1, the same index used for ChannelsCol. Main is always disabled; other channels
+            // Channels are listed in enum order from Left to CH14, so list index = ChannelId -
+            // 1, the same index used for ChannelsCol. Invalid is always disabled; other channels
             // follow the configuration's Active flag.
-            for (Channel.Channels i = Channel.Channels.F3L8s; i <= Channel.Channels.Music; i++) {
+            for (Channel.Channels i = Channel.Channels.Left; i <= Channel.Channels.CH14; i++) {
                 Channel sourceChannels = new Channel(i);
-                if (i == Channel.Channels.Main) {
+                if (i == Channel.Channels.Invalid) {
                     sourceChannels.Active = false;
                 }
                 else {
@@ -79,17 +78,14 @@ namespace JSD100.DefaultSkin.Views {
                 _eqCopySourceChannels.Add(sourceChannels);
             }
             this._eqCopySourceChannelsView = CollectionViewSource.GetDefaultView(_eqCopySourceChannels) as ListCollectionView;
+            sourceChannelSelectList.DataContext = this;
 
-            //init the Dest channel select list with all other channels in the same format
-            sourceChannelSelectList.SelectedIndex = (int)_channel.ChannelId - 1;
-
-            destChannelSelectList.DataContext = this;
             // The destination list gets its own Channel objects so that disabling entries here
             // leaves the source list unchanged.
             _eqCopyDestChannels = new ChannelCollection();
-            for (Channel.Channels i = Channel.Channels.F3L8s; i <= Channel.Channels.Music; i++) {
+            for (Channel.Channels i = Channel.Channels.Left; i <= Channel.Channels.CH14; i++) {
                 Channel destChannels = new Channel(i);
-                if (i == Channel.Channels.Main) {
+                if (i == Channel.Channels.Invalid) {
                     destChannels.Active = false;
                 }
                 else {
@@ -98,6 +94,10 @@ namespace JSD100.DefaultSkin.Views {
                 _eqCopyDestChannels.Add(destChannels);
             }
             this._eqCopyDestChannelsView = CollectionViewSource.GetDefaultView(_eqCopyDestChannels) as ListCollectionView;
+            destChannelSelectList.DataContext = this;
+
+            //init the Dest channel select list with all other channels in the same format
+            sourceChannelSelectList.SelectedIndex = (int)_channel.ChannelId - 1;
 
             //setup the EQ selection listboxes
             List<ListTextItems> listBoxData = LoadListBoxData();
@@ -133,8 +133,8 @@ namespace JSD100.DefaultSkin.Views {
         private void UpdateDestChannelList() {
             // Resets every destination entry from the configuration first, so a channel disabled
             // by an earlier source choice becomes selectable again.
-            for (Channel.Channels i = Channel.Channels.F3L8s; i <= Channel.Channels.Music; i++) {
-                if (i != Channel.Channels.Main) {
+            for (Channel.Channels i = Channel.Channels.Left; i <= Channel.Channels.CH14; i++) {
+                if (i != Channel.Channels.Invalid) {
                     _eqCopyDestChannels[(int)i - 1].Active = _config.ChannelsCol[(int)i - 1].Active;
                 }
                 else {

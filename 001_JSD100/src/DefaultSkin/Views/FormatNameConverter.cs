@@ -1,4 +1,4 @@
-using JSD100Lib.Model.Format;
+using static JSD100Lib.Model.Format;
 using System;
 using System.Globalization;
 using System.Windows.Data;
@@ -20,25 +20,25 @@ namespace JSD100.DefaultSkin.Views
             if (value.GetType() == typeof(string)) return null;
             switch ((Formats)(value))
             {
-                case Formats.Digital1:
+                case Formats.FormatDig1:
                     return Properties.Resources.DigFormat1;
-                case Formats.Digital2:
+                case Formats.FormatDig2:
                     return Properties.Resources.DigFormat2;
-                case Formats.Digital3:
+                case Formats.FormatDig3:
                     return Properties.Resources.DigFormat3;
-                case Formats.Digital4:
+                case Formats.FormatDig4:
                     return Properties.Resources.DigFormat4;
-                case Formats.User1:
+                case Formats.FormatUser1:
                     return Properties.Resources.UserFormat1;
-                case Formats.User2:
+                case Formats.FormatUser2:
                     return Properties.Resources.UserFormat2;
-                case Formats.Analog1:
+                case Formats.FormatAnalog1:
                     return Properties.Resources.AnalogFormat1;
-                case Formats.Analog2:
+                case Formats.FormatAnalog2:
                     return Properties.Resources.AnalogFormat2;
-                case Formats.Analog3:
+                case Formats.FormatAnalog3:
                     return Properties.Resources.AnalogFormat3;
-                case Formats.Analog4:
+                case Formats.FormatAnalog4:
                     return Properties.Resources.AnalogFormat4;
                 case Formats.LastSelected:
                     return Properties.Resources.LastSelected;

@@ -22,11 +22,11 @@ namespace JSD100.DefaultSkin.Views
                                 object parameter,
                                 System.Globalization.CultureInfo culture)
         {
-            // values[0] must be a LcRcSources and values[1] a Format. LCR_LP hides the option
+            // values[0] must be a LcRcSources and values[1] a Format. LRC_LP hides the option
             // whatever the format.
-            if (Format.LcRcSources.LCR_LP == (Format.LcRcSources)values[0])
+            if (Format.LcRcSources.LRC_LP == (Format.LcRcSources)values[0])
             {
-                // it's invisible when LcRcSourceType is LCR_LP 
+                // it's invisible when LcRcSourceType is LRC_LP 
                 return Visibility.Collapsed;
             }
             else
@@ -37,24 +37,24 @@ namespace JSD100.DefaultSkin.Views
 
                 switch (_this.FormatType)
                 {
-                    case Format.Formats.AES:
-                    case Format.Formats.AES_2Wire:
-                    case Format.Formats.IEC60958:
-                    case Format.Formats.AIM:
+                    case Format.Formats.FormatDig1:
+                    case Format.Formats.FormatDig2:
+                    case Format.Formats.FormatDig3:
+                    case Format.Formats.FormatDig4:
                         return Visibility.Visible;
 
-                    case Format.Formats.AIM_MONO:
-                    case Format.Formats.AIM_2WIRE:
+                    case Format.Formats.FormatUser1:
+                    case Format.Formats.FormatUser2:
                         return Visibility.Visible;
 
-                    case Format.Formats.Analog:
+                    case Format.Formats.FormatAnalog1:
                         return Visibility.Visible;
-                    // For these three formats only L_C_R is hidden; LCR and OFF stay visible.
-                    case Format.Formats.Analog18:
-                    case Format.Formats.EXIEC60958:
-                    case Format.Formats.EXIEC61937:
+                    // For these three formats only CH_7_8 is hidden; L_R_C and Silent stay visible.
+                    case Format.Formats.FormatAnalog2:
+                    case Format.Formats.FormatAnalog3:
+                    case Format.Formats.FormatAnalog4:
                         // refer to LcRcSourceType
-                        if(Format.LcRcSources.L_C_R 
+                        if(Format.LcRcSources.CH_7_8 
                             == (Format.LcRcSources)values[0])
                         {
                             return Visibility.Collapsed;
@@ -101,14 +101,14 @@ namespace JSD100.DefaultSkin.Views
             Format fmt = values[1] as Format;
             bool isAnalogIn = false;
 
-            // These four input types count as analog and pick the analog label for L_C_R; every
+            // These four input types count as analog and pick the analog label for CH_7_8; every
             // other input type gets the AES label.
             switch (fmt.InputType)
             {
-                case Format.Formats.Analog:
-                case Format.Formats.Analog18:
-                case Format.Formats.EXIEC60958:
-                case Format.Formats.EXIEC61937:
+                case Format.Formats.FormatAnalog1:
+                case Format.Formats.FormatAnalog2:
+                case Format.Formats.FormatAnalog3:
+                case Format.Formats.FormatAnalog4:
                     isAnalogIn = true;
                     break;
                 default:
@@ -118,7 +118,7 @@ namespace JSD100.DefaultSkin.Views
 
             switch ((Format.LcRcSources)values[0])
             {
-                case Format.LcRcSources.L_C_R:
+                case Format.LcRcSources.CH_7_8:
                     if (isAnalogIn == true)
                     {
                         return Resources.LcRcSourceAnalog7_8;
@@ -128,13 +128,13 @@ namespace JSD100.DefaultSkin.Views
                         return Resources.LcRcSourceAES7_8;
                     }
 
-                case Format.LcRcSources.LCR:
+                case Format.LcRcSources.L_R_C:
                     return Resources.LcRcSourceLCR;
 
-                case Format.LcRcSources.LCR_LP:
+                case Format.LcRcSources.LRC_LP:
                     return Resources.LcRcSourceLCR_LP;
 
-                case Format.LcRcSources.OFF:
+                case Format.LcRcSources.Silent:
                     return Resources.LcRcSourceOff;
 
                 // Any LcRcSources value not handled above throws, so adding an enum member needs a
@@ -176,11 +176,11 @@ namespace JSD100.DefaultSkin.Views
 
             switch (fmt.FormatType)
             {
-                case Format.Formats.Analog18:
-                case Format.Formats.EXIEC60958:
-                case Format.Formats.EXIEC61937:
+                case Format.Formats.FormatAnalog2:
+                case Format.Formats.FormatAnalog3:
+                case Format.Formats.FormatAnalog4:
                     {
-                        if ((src == Format.BSSources.SPEAKON)
+                        if ((src == Format.BSSources.LS_RS)
                             || (src == Format.BSSources.EX))
                         {
                             return Visibility.Visible;
@@ -188,11 +188,11 @@ namespace JSD100.DefaultSkin.Views
                     }
                     break;
 
-                case Format.Formats.AES:
-                case Format.Formats.AES_2Wire:
-                case Format.Formats.IEC60958:
+                case Format.Formats.FormatDig1:
+                case Format.Formats.FormatDig2:
+                case Format.Formats.FormatDig3:
                     {
-                        if ((src == Format.BSSources.SPEAKON)
+                        if ((src == Format.BSSources.LS_RS)
                             || (src == Format.BSSources.EX))
                         {
                             return Visibility.Visible;
@@ -200,32 +200,32 @@ namespace JSD100.DefaultSkin.Views
                     }
                     break;
 
-                // AIM shows every bass source.
-                case Format.Formats.AIM:
+                // FormatDig4 shows every bass source.
+                case Format.Formats.FormatDig4:
                     return Visibility.Visible;
 
-                case Format.Formats.AIM_MONO:
-                case Format.Formats.AIM_2WIRE:
+                case Format.Formats.FormatUser1:
+                case Format.Formats.FormatUser2:
                     {
-                        if ((src == Format.BSSources.SPEAKON)
+                        if ((src == Format.BSSources.LS_RS)
                             || (src == Format.BSSources.EX))
                         {
                             return Visibility.Visible;
                         }
 
-                        // LEFT is offered here only when the input type is AIM or Analog, and SUB
-                        // only when it is AIM.
-                        if (src == Format.BSSources.LEFT)
+                        // CH_7_8 is offered here only when the input type is FormatDig4 or FormatAnalog1,
+                        // and AES_11_12 only when it is FormatDig4.
+                        if (src == Format.BSSources.CH_7_8)
                         {
-                            if (fmt.InputType == Format.Formats.AIM
-                                || fmt.InputType == Format.Formats.Analog)
+                            if (fmt.InputType == Format.Formats.FormatDig4
+                                || fmt.InputType == Format.Formats.FormatAnalog1)
                             {
                                 return Visibility.Visible;
                             }
                         }
 
-                        if (src == Format.BSSources.SUB
-                            && fmt.InputType == Format.Formats.AIM)
+                        if (src == Format.BSSources.AES_11_12
+                            && fmt.InputType == Format.Formats.FormatDig4)
                         {
                             return Visibility.Visible;
                         }
@@ -233,12 +233,12 @@ namespace JSD100.DefaultSkin.Views
                     }
                     break;
 
-                // Analog allows LEFT as well as SPEAKON and EX; SUB stays hidden.
-                case Format.Formats.Analog:
+                // FormatAnalog1 allows CH_7_8 as well as LS_RS and EX; AES_11_12 stays hidden.
+                case Format.Formats.FormatAnalog1:
                     {
-                        if ((src == Format.BSSources.SPEAKON)
+                        if ((src == Format.BSSources.LS_RS)
                             || (src == Format.BSSources.EX)
-                            || (src == Format.BSSources.LEFT))
+                            || (src == Format.BSSources.CH_7_8))
                         {
                             return Visibility.Visible;
                         }
@@ -285,13 +285,13 @@ namespace JSD100.DefaultSkin.Views
             bool isAnalogIn = false;
 
             // The same four input types count as analog here as in LcRcSourceTextConverter; only
-            // the LEFT label depends on it.
+            // the CH_7_8 label depends on it.
             switch (fmt.InputType)
             {
-                case Format.Formats.Analog:
-                case Format.Formats.Analog18:
-                case Format.Formats.EXIEC60958:
-                case Format.Formats.EXIEC61937:
+                case Format.Formats.FormatAnalog1:
+                case Format.Formats.FormatAnalog2:
+                case Format.Formats.FormatAnalog3:
+                case Format.Formats.FormatAnalog4:
                     isAnalogIn = true;
                     break;
                 default:
@@ -304,7 +304,7 @@ namespace JSD100.DefaultSkin.Views
                 case Format.BSSources.EX:
                     return Resources.BSSourceEX;
 
-                case Format.BSSources.LEFT:
+                case Format.BSSources.CH_7_8:
                     if (isAnalogIn == true)
                     {
                         return Resources.BSSourceAnalog78;
@@ -314,10 +314,10 @@ namespace JSD100.DefaultSkin.Views
                         return Resources.BSSourceAES78;
                     }
 
-                case Format.BSSources.SUB:
+                case Format.BSSources.AES_11_12:
                     return Resources.BSSourceAES1112;
 
-                case Format.BSSources.SPEAKON:
+                case Format.BSSources.LS_RS:
                     return Resources.BSSourceLSRS;
 
                 // Any BSSources value not handled above throws, so adding an enum member needs a

@@ -76,5 +76,11 @@ namespace JSD100.DefaultSkin.Views
             else
                 DownloadBtn.IsEnabled = false;
         }
+
+        private void OnDownloadBtn(object sender, RoutedEventArgs e)
+        {
+            var dl = firmwareDownload.DataContext as Download;
+            dl.Start();
+        }
     }
 }
