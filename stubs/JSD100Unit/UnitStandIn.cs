@@ -121,6 +121,13 @@ namespace JSD100Unit
             {
                 if (args.Length > 1 + entry.Keys && !entry.Fixed)
                     _values[key] = string.Join("\t", args.Skip(1 + entry.Keys));
+                else if (key == "jsd100.sys.status")
+                {
+                    // The change mask reports what changed since the last query.
+                    string mask = _values.GetValueOrDefault(key, entry.Default);
+                    _values[key] = entry.Default;
+                    return mask;
+                }
                 return entry.Fixed ? entry.Default : _values.GetValueOrDefault(key, entry.Default);
             }
         }
@@ -137,7 +144,7 @@ namespace JSD100Unit
                     new Thread(() => Serve(client)) { IsBackground = true }.Start();
                 }
             }
-            catch (SocketException)
+            catch (Exception e) when (e is SocketException || e is InvalidOperationException)
             {
                 // Dispose stopped the listener.
             }
