@@ -183,6 +183,52 @@ namespace JSD100
                 SelectedAuditorium.Config.SpkrLibFilePathName = dlg.FileName;
         }
 
+        /// <summary>
+        /// The new auditorium goes into the group selected in the groups' grid, and is selected.
+        /// </summary>
+        private void OnAddAuditoriumBtn(object sender, RoutedEventArgs e)
+        {
+            AuditoriumCollection auditoriums = JSDDataSource.Instance.Auditoriums;
+            var auditorium = new Auditorium("Auditorium " + (auditoriums.Count + 1));
+            auditorium.Group = (Group)GroupsGrid.SelectedItem;
+            auditoriums.Add(auditorium);
+            auditoriums.DefaultView.MoveCurrentTo(auditorium);
+        }
+
+        private void OnRemoveAuditoriumBtn(object sender, RoutedEventArgs e)
+        {
+            Auditorium auditorium = SelectedAuditorium;
+            if (auditorium.Connection.Connected)
+                auditorium.Disconnect();
+            JSDDataSource.Instance.Auditoriums.Remove(auditorium);
+        }
+
+        private void OnAddGroupBtn(object sender, RoutedEventArgs e)
+        {
+            GroupCollection groups = JSDDataSource.Instance.Groups;
+            groups.Add(new Group("Group " + (groups.Count + 1)));
+        }
+
+        /// <summary>
+        /// The group's auditoriums are left with no group before the group is removed.
+        /// </summary>
+        private void OnRemoveGroupBtn(object sender, RoutedEventArgs e)
+        {
+            var group = (Group)GroupsGrid.SelectedItem;
+            JSDDataSource.Instance.UnassignGroup(group);
+            JSDDataSource.Instance.Groups.Remove(group);
+            JSDDataSource.Instance.Auditoriums.DefaultView.Refresh();
+        }
+
+        /// <summary>
+        /// The auditoriums' view groups only when it is built, so it is refreshed to show an
+        /// auditorium under its new group.
+        /// </summary>
+        private void OnAuditoriumGroupChanged(object sender, DataTransferEventArgs e)
+        {
+            JSDDataSource.Instance.Auditoriums.DefaultView.Refresh();
+        }
+
         private void OnClearLogBtn(object sender, RoutedEventArgs e)
         {
             JSDDataSource.Instance.ClearSystemLog();
