@@ -167,6 +167,7 @@ namespace JSD100Lib.Model
             JSDDataSource.Instance.LogSystemMessage(Resources.QueryingUnitSuccess);
             ShowStatusMessage(Resources.QueryingUnitSuccess, Resources.connect, MessageDisplayTime);
 
+            _connection.PollStatus = true;
             PollUnit();
         }
 
@@ -199,7 +200,7 @@ namespace JSD100Lib.Model
             while (_polling && _connection.Connected)
             {
                 Thread.Sleep(Math.Max(_connection.LevelPollInterval, 10));
-                if (!_connection.PollStatus)
+                if (!_polling || !_connection.Connected || !_connection.PollStatus)
                     continue;
 
                 JSDCommand cmd = new JSDCommand(_connection, "jsd100.sys.levels");

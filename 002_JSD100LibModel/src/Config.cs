@@ -559,7 +559,7 @@ namespace JSD100Lib.Model
                     else if (channel == Channel.Channels.LS)
                         iChnl--;
 
-                    EQ eq = config._eqs.GetValue(iChnl, 0) as EQ;
+                    EQ eq = config._newEQs.GetValue(iChnl, 0) as EQ;
 
                     eq.Bands.ElementAt(0).Value = BitConverter.ToDouble(bassHighBandEQGains, indx * 8);
                     eq.Bands.ElementAt(28).Value = BitConverter.ToDouble(bassHighBandEQHz, indx * 8);
@@ -800,7 +800,7 @@ namespace JSD100Lib.Model
             {
                 strCommand = "jsd100.sys.ntp";
                 if (send)
-                    strCommand += "\t" + _ntpIpAddress;
+                    strCommand += "\t" + (_ntpEnable ? _ntpIpAddress : "0.0.0.0");
 
                 jsdCmd = new JSDCommand(_auditorium.Connection, strCommand);
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(jsdCmd);

@@ -86,23 +86,23 @@ namespace JSD100Lib.Model
                 _auditorium.UnitControl.OutputBoard != UnitControl.OutputBoards.AES_EBU)
                 return;
 
-            HPFreq = (int)Exchange(send, "hpf", _hPFreq, 0, 0, MaxFreq);
-            LPFreq = (int)Exchange(send, "lpf", _lPFreq, 0, 0, MaxFreq);
-            Gain = Exchange(send, "gain", _gain, 1, MinGain, MaxGain);
-            Delay = Exchange(send, "delay", _delay, 2, 0, MaxDelay);
-            PEQFreq_1 = (int)Exchange(send, "peq1f", _pEQFreq_1, 0, 0, MaxFreq);
-            PEQQ_1 = Exchange(send, "peq1q", _pEQQ_1, 2, 0, MaxQ);
-            PEQGain_1 = Exchange(send, "peq1g", _pEQGain_1, 1, MinGain, MaxGain);
-            PEQFreq_2 = (int)Exchange(send, "peq2f", _pEQFreq_2, 0, 0, MaxFreq);
-            PEQQ_2 = Exchange(send, "peq2q", _pEQQ_2, 2, 0, MaxQ);
-            PEQGain_2 = Exchange(send, "peq2g", _pEQGain_2, 1, MinGain, MaxGain);
-            PEQFreq_3 = (int)Exchange(send, "peq3f", _pEQFreq_3, 0, 0, MaxFreq);
-            PEQQ_3 = Exchange(send, "peq3q", _pEQQ_3, 2, 0, MaxQ);
-            PEQGain_3 = Exchange(send, "peq3g", _pEQGain_3, 1, MinGain, MaxGain);
-            SEQFreq = (int)Exchange(send, "seqf", _sEQFreq, 0, 0, MaxFreq);
-            SEQGain = Exchange(send, "seqg", _sEQGain, 1, MinGain, MaxGain);
-            HEQFreq = (int)Exchange(send, "heqf", _hEQFreq, 0, 0, MaxFreq);
-            HEQGain = Exchange(send, "heqg", _hEQGain, 1, MinGain, MaxGain);
+            Exchange(send, "hpf", "HPFreq", _hPFreq, 0, 0, MaxFreq, value => _hPFreq = (int)value);
+            Exchange(send, "lpf", "LPFreq", _lPFreq, 0, 0, MaxFreq, value => _lPFreq = (int)value);
+            Exchange(send, "gain", "Gain", _gain, 1, MinGain, MaxGain, value => _gain = value);
+            Exchange(send, "delay", "Delay", _delay, 2, 0, MaxDelay, value => _delay = value);
+            Exchange(send, "peq1f", "PEQFreq_1", _pEQFreq_1, 0, 0, MaxFreq, value => _pEQFreq_1 = (int)value);
+            Exchange(send, "peq1q", "PEQQ_1", _pEQQ_1, 2, 0, MaxQ, value => _pEQQ_1 = value);
+            Exchange(send, "peq1g", "PEQGain_1", _pEQGain_1, 1, MinGain, MaxGain, value => _pEQGain_1 = value);
+            Exchange(send, "peq2f", "PEQFreq_2", _pEQFreq_2, 0, 0, MaxFreq, value => _pEQFreq_2 = (int)value);
+            Exchange(send, "peq2q", "PEQQ_2", _pEQQ_2, 2, 0, MaxQ, value => _pEQQ_2 = value);
+            Exchange(send, "peq2g", "PEQGain_2", _pEQGain_2, 1, MinGain, MaxGain, value => _pEQGain_2 = value);
+            Exchange(send, "peq3f", "PEQFreq_3", _pEQFreq_3, 0, 0, MaxFreq, value => _pEQFreq_3 = (int)value);
+            Exchange(send, "peq3q", "PEQQ_3", _pEQQ_3, 2, 0, MaxQ, value => _pEQQ_3 = value);
+            Exchange(send, "peq3g", "PEQGain_3", _pEQGain_3, 1, MinGain, MaxGain, value => _pEQGain_3 = value);
+            Exchange(send, "seqf", "SEQFreq", _sEQFreq, 0, 0, MaxFreq, value => _sEQFreq = (int)value);
+            Exchange(send, "seqg", "SEQGain", _sEQGain, 1, MinGain, MaxGain, value => _sEQGain = value);
+            Exchange(send, "heqf", "HEQFreq", _hEQFreq, 0, 0, MaxFreq, value => _hEQFreq = (int)value);
+            Exchange(send, "heqg", "HEQGain", _hEQGain, 1, MinGain, MaxGain, value => _hEQGain = value);
         }
 
         /// <summary>
@@ -112,16 +112,18 @@ namespace JSD100Lib.Model
         /// </summary>
         public void ExchangeLFEParams(bool send)
         {
-            Gain = Exchange(send, "gain", _gain, 1, MinGain, MaxGain);
-            Delay = Exchange(send, "delay", _delay, 2, 0, MaxDelay);
+            Exchange(send, "gain", "Gain", _gain, 1, MinGain, MaxGain, value => _gain = value);
+            Exchange(send, "delay", "Delay", _delay, 2, 0, MaxDelay, value => _delay = value);
         }
 
         /// <summary>
-        /// Sends the value in unit form, or with send false queries it. Returns the value the unit
-        /// reported, or the given one when sending, when no reply came, or when the reply does not
-        /// parse or lies outside min..max (unit form), which is logged.
+        /// Sends the value in unit form, or with send false queries it. The value the unit reported
+        /// is stored and its property's change raised, without sending it back; nothing is stored
+        /// when no reply came, or when the reply does not parse or lies outside min..max (unit
+        /// form), which is logged.
         /// </summary>
-        private double Exchange(bool send, string parameter, double value, int decimals, long min, long max)
+        private void Exchange(bool send, string parameter, string property, double value, int decimals, long min, long max,
+            Action<double> store)
         {
             string command = XofilterCommand(parameter);
             if (send)
@@ -132,11 +134,14 @@ namespace JSD100Lib.Model
             {
                 long reply;
                 if (long.TryParse(cmd.Result[0].Trim(), out reply) && reply >= min && reply <= max)
-                    return reply.FromUnitLong();
+                {
+                    store(reply.FromUnitLong());
+                    RaisePropertyChanged(property);
+                    return;
+                }
                 JSDDataSource.Instance.LogSystemMessage(String.Format(Resources.ParseResultFailed,
                     cmd.Result[0], cmd.ToCommandString().TrimEnd('\r')));
             }
-            return value;
         }
 
         /// <summary>

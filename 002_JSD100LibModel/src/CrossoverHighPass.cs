@@ -82,6 +82,10 @@ namespace JSD100Lib.Model
                     }
                 }
                 command = "jsd100.sys.xofilter\t" + code + "\t16\tq";
+                if (send)
+                {
+                    command += "\t" + _HPQ.ToUnitLong(2).ToString();
+                }
                 jsdcommand = new JSDCommand(_auditorium.Connection, command);
                 JSDDataSource.Instance.IOCP.DispatchJSDCommand(jsdcommand);
                 if (jsdcommand.WaitForResponse() && !send && jsdcommand.Result.Count == 1)

@@ -14,11 +14,6 @@ namespace JSD100Lib.Model
     public class Download : BindableObject
     {
         private static readonly string[] TargetDevices = { "pic", "dsp1", "dsp2" };
-        /// <summary>
-        /// Program memory of each target device in bytes; every record of a firmware file must
-        /// lie inside it.
-        /// </summary>
-        private static readonly long[] TargetMemory = { 0x40000, 0x100000, 0x100000 };
 
         private readonly Auditorium _auditorium;
         private string _targetDevice;
@@ -33,34 +28,22 @@ namespace JSD100Lib.Model
         }
 
         /// <summary>
-        /// Reads the file and checks every record: its form, its checksum and that its data fits
-        /// the target device. A file that does not fit throws JSDIOException and leaves nothing
-        /// to download.
+        /// Reads the file and checks every record: its form and its checksum. A file that fails
+        /// throws JSDIOException and leaves nothing to download.
         /// </summary>
         public void Load(string fileName)
         {
             _records = null;
             RaisePropertyChanged("DownloadConnectionStatus");
 
-            long memory = TargetMemory[Array.IndexOf(TargetDevices, _targetDevice)];
-            long baseAddress = 0;
             List<string> records = new List<string>();
             foreach (string fileLine in File.ReadAllLines(fileName))
             {
                 string line = fileLine.Trim();
                 if (line.Length == 0)
                     continue;
-                byte[] record = ParseRecord(line);
-                if (record == null)
+                if (ParseRecord(line) == null)
                     throw new JSDIOException(String.Format("'{0}' is not an Intel HEX firmware file.", Path.GetFileName(fileName)));
-
-                int type = record[3];
-                if (type == 0 && baseAddress + (record[1] << 8 | record[2]) + record[0] > memory)
-                    throw new JSDIOException(String.Format("'{0}' does not fit the {1} device.", Path.GetFileName(fileName), _targetDevice));
-                if (type == 2)
-                    baseAddress = (long)(record[4] << 8 | record[5]) << 4;
-                else if (type == 4)
-                    baseAddress = (long)(record[4] << 8 | record[5]) << 16;
                 records.Add(line);
             }
             _records = records;
@@ -89,10 +72,13 @@ namespace JSD100Lib.Model
         }
 
         /// <summary>
-        /// Sends the loaded file to the unit on a background thread.
+        /// Sends the loaded file to the unit on a background thread; does nothing while no file is
+        /// loaded or the unit is not connected.
         /// </summary>
         public void Start()
         {
+            if (!DownloadConnectionStatus)
+                return;
             if (_downloading)
             {
                 Status = Resources.DownloadMsg_Download_In_Process;

@@ -571,7 +571,15 @@ namespace JSD100Lib.Model
                 {
                     _serialDeviceList = new ObservableCollection<SerialDevice>();
                     foreach (string port in Connection.COMPorts)
-                        _serialDeviceList.Add(new SerialDevice(port));
+                    {
+                        SerialDevice device = new SerialDevice(port);
+                        device.ReadTimeout = SerialDeviceReadTimeout;
+                        device.WriteTimeout = SerialDeviceWriteTimeout;
+                        device.RetryCount = SerialDeviceRetry;
+                        device.StatusPollInterval = SerialStatusPollInterval;
+                        device.LevelPollInterval = SerialLevelPollInterval;
+                        _serialDeviceList.Add(device);
+                    }
                 }
                 return _serialDeviceList;
             }
