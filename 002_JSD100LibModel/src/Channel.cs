@@ -113,11 +113,12 @@ namespace JSD100Lib.Model
                     if( cmd.WaitForResponse() && !send )
                         this.GetChannelOutputTrimResp( cmd, enumSetNum );
                 }
-                // After all sets are read, the cached gain is refreshed from the currently
-                // selected set, so the UI shows the trim for the active EQ set.
+                // After all sets are read, the cached gain and unit value are refreshed from the
+                // currently selected set, so the UI shows the trim for the active EQ set.
                 if( !send )
                 {
                     this._gain = this._auditorium.Config.getSelectedEqSetGain( ( int )this._channel );
+                    this._unitValue = this._gain.ToUnitLong( 1 );
                     this.RaisePropertyChanged( "Gain" );
                 }
             }
@@ -184,7 +185,7 @@ namespace JSD100Lib.Model
         {
             // Accepted replies lie between -2200 and 800 in unit form. A reply outside that range,
             // or one that cannot be parsed, is logged with the command text, with its trailing
-            // carriage return removed.
+            // carriage return removed, and the gain is kept.
             if( !long.TryParse( cmd.Result[ 0 ].Trim(), out this._unitValue )
                 || this._unitValue < -2200L
                 || this._unitValue > 800L )
@@ -192,6 +193,8 @@ namespace JSD100Lib.Model
                 JSDDataSource.Instance.LogSystemMessage( string.Format(
                     Resources.ParseResultFailed, cmd.Result[ 0 ],
                     cmd.ToCommandString().TrimEnd( '\r' ) ) );
+                this._unitValue = this._gain.ToUnitLong( 1 );
+                return;
             }
             this._gain = this._unitValue.FromUnitLong();
             this.RaisePropertyChanged( "Gain" );
@@ -207,6 +210,7 @@ namespace JSD100Lib.Model
                 JSDDataSource.Instance.LogSystemMessage( string.Format(
                     Resources.ParseResultFailed, cmd.Result[ 0 ],
                     cmd.ToCommandString().TrimEnd( '\r' ) ) );
+                return;
             }
             double gain = this._unitValue.FromUnitLong();
             // Each per-set reply goes into the config under its set number; the channel's own gain
@@ -340,6 +344,10 @@ namespace JSD100Lib.Model
 
         internal void NotifyEQSetChanged()
         {
+            // Boards other than Iosono keep one trim per EQ set, so the cached unit value follows
+            // the selected set.
+            if( this._auditorium.UnitControl.OutputBoard != UnitControl.OutputBoards.Iosono )
+                this._unitValue = this.Gain.ToUnitLong( 1 );
             this.RaisePropertyChanged( "Gain" );
         }
 
@@ -525,8 +533,7 @@ namespace JSD100Lib.Model
                 if( value != this._channelXoverAvail )
                 {
                     this._channelXoverAvail = value;
-                    // The notice is raised under the name "CrossoverAvail", not the property name.
-                    this.RaisePropertyChanged( "CrossoverAvail" );
+                    this.RaisePropertyChanged( "ChannelXoverAvail" );
                 } 
             }
         }

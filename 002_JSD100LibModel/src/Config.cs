@@ -133,6 +133,7 @@ namespace JSD100Lib.Model
             }
 
             _serializer = new BinaryFormatter();
+            _serializer.Binder = new ConfigFileBinder();
         }
 
         public Config()
@@ -511,10 +512,17 @@ namespace JSD100Lib.Model
             {
                 JSDDataSource.Instance.LogSystemMessage(String.Format("Saving configuration to file '{0}'", Path.GetFileName(filepath)));
 
-                using (FileStream stream = new FileStream(filepath, FileMode.Create))
+                // The old file is replaced only once the new one is written, so a failed save
+                // keeps it.
+                using (FileStream stream = new FileStream(filepath + ".tmp", FileMode.Create))
                 {
                     _serializer.Serialize(stream, this);
                 }
+                if (File.Exists(filepath))
+                {
+                    File.Delete(filepath);
+                }
+                File.Move(filepath + ".tmp", filepath);
                 IsDirty = false;
             }
             catch (Exception e)
@@ -1000,6 +1008,8 @@ namespace JSD100Lib.Model
             {
                 JSDDataSource.Instance.LogSystemMessage(String.Format(Resources.ParseResultFailed,
                     cmd.Result[0], cmd.ToCommandString().TrimEnd('\r')));
+                _unitHeadroom = _headroom.ToUnitLong();
+                return;
             }
 
             _headroom = _unitHeadroom.FromUnitLong();
@@ -1028,6 +1038,7 @@ namespace JSD100Lib.Model
             {
                 JSDDataSource.Instance.LogSystemMessage(String.Format(Resources.ParseResultFailed,
                     cmd.Result[0], cmd.ToCommandString().TrimEnd('\r')));
+                return;
             }
 
             _powerOnFormat = (Format.Formats)val;
@@ -2259,6 +2270,32 @@ namespace JSD100Lib.Model
             }
         }
 
+        /// <summary>
+        /// Lets a configuration file build only the model's own types, arrays of them and the
+        /// lists that hold them, so a file from elsewhere can construct no other type.
+        /// </summary>
+        private class ConfigFileBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, true);
+                if (!IsConfigType(type))
+                    throw new SerializationException(String.Format("'{0}' is not part of a configuration file.", typeName));
+                return type;
+            }
 
+            private static bool IsConfigType(Type type)
+            {
+                if (type.IsArray)
+                    return IsConfigType(type.GetElementType());
+                if (type.IsGenericType)
+                {
+                    Type definition = type.GetGenericTypeDefinition();
+                    return (definition == typeof(List<>) || definition == typeof(ObservableCollection<>) || definition.DeclaringType == typeof(ObservableCollection<>))
+                        && type.GetGenericArguments().All(IsConfigType);
+                }
+                return type.Assembly == typeof(Config).Assembly;
+            }
+        }
     }
 }

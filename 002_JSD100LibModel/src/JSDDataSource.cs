@@ -151,9 +151,8 @@ namespace JSD100Lib.Model
             if (Instance.SerialLevelPollInterval < 1)
                 Instance.SerialLevelPollInterval = 250;
 
-            // A failing discoverer is logged and left null, so startup continues; Destroy checks
-            // for null, but RefreshNetDevices and RefreshUsbDevices call the discoverers without a
-            // check.
+            // A failing discoverer is logged and left null, so startup continues; Destroy,
+            // RefreshNetDevices and RefreshUsbDevices check for null.
             try
             {
                 // The discoverer is handed the live list, so devices it finds appear directly in
@@ -211,19 +210,20 @@ namespace JSD100Lib.Model
         {
             try
             {
-                // The old file is deleted before writing; if serialization then fails, the
-                // previous settings are gone and the next start uses defaults.
+                // Must run before Serialize, because _auditoriums is NonSerialized and only the
+                // copied list reaches the file.
+                PrepareForSerialization();
+                using (FileStream stream = new FileStream(DataFilePath + ".tmp", FileMode.Create))
+                {
+                    _serializer.Serialize(stream, this);
+                }
+                // The old file is replaced only once the new one is written, so a failed save
+                // keeps the previous settings.
                 if (File.Exists(DataFilePath))
                 {
                     File.Delete(DataFilePath);
                 }
-                // Must run before Serialize, because _auditoriums is NonSerialized and only the
-                // copied list reaches the file.
-                PrepareForSerialization();
-                using (FileStream stream = new FileStream(DataFilePath, FileMode.Create))
-                {
-                    _serializer.Serialize(stream, this);
-                }
+                File.Move(DataFilePath + ".tmp", DataFilePath);
             }
             catch (Exception ex)
             {
@@ -351,7 +351,8 @@ namespace JSD100Lib.Model
 
         public void RefreshNetDevices()
         {
-            _netDeviceDiscoverer.AutoDetectNetDevices(true);
+            if (_netDeviceDiscoverer != null)
+                _netDeviceDiscoverer.AutoDetectNetDevices(true);
         }
 
         public ObservableCollection<NetDevice> NetDeviceList
@@ -457,8 +458,8 @@ namespace JSD100Lib.Model
 
         public void RefreshUsbDevices()
         {
-            // Throws if the USB discoverer failed to start and stayed null.
-            _usbDeviceDiscoverer.refreshUsbDeviceList();
+            if (_usbDeviceDiscoverer != null)
+                _usbDeviceDiscoverer.refreshUsbDeviceList();
         }
 
         public ObservableCollection<UsbDevice> UsbDeviceList

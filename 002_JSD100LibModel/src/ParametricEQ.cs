@@ -84,16 +84,14 @@ namespace JSD100Lib.Model
             {
                 long gainValue;
                 // Accepted range is -1200 to 0 in device units. An out-of-range or unparsable
-                // reply is logged, but the value is still assigned below, so a parse failure
-                // yields 0.
+                // reply is logged and the current value is kept. Assigning through the property
+                // raises change notification and refreshes the cached unit value.
                 if(!long.TryParse(cmd.Result[0].Trim(), out gainValue) ||
                     gainValue < -1200 || gainValue > 0)
                     JSDDataSource.Instance.LogSystemMessage(string.Format(Resources.ParseResultFailed, cmd.Result[0],
                         cmd.ToCommandString().TrimEnd('\r')));
-
-                // Assigning through the property raises change notification and refreshes the
-                // cached unit value.
-                Gain = gainValue.FromUnitLong();
+                else
+                    Gain = gainValue.FromUnitLong();
             }
 
             jsdCmdString = string.Format("jsd100.sys.parametric.q\t{0}\t{1}",
@@ -112,8 +110,8 @@ namespace JSD100Lib.Model
                     qValue < 50 || qValue > 1000)
                     JSDDataSource.Instance.LogSystemMessage(string.Format(Resources.ParseResultFailed, cmd.Result[0], 
                         cmd.ToCommandString().TrimEnd('\r')));
-                    
-                Q = qValue.FromUnitLong();
+                else
+                    Q = qValue.FromUnitLong();
             }
 
             jsdCmdString = string.Format("jsd100.sys.parametric.frequency\t{0}\t{1}",
@@ -132,8 +130,8 @@ namespace JSD100Lib.Model
                     freqValue < 2000 || freqValue > 12000)
                     JSDDataSource.Instance.LogSystemMessage(string.Format(Resources.ParseResultFailed, cmd.Result[0],
                         cmd.ToCommandString().TrimEnd('\r')));
-
-                Freq = freqValue.FromUnitLong();
+                else
+                    Freq = freqValue.FromUnitLong();
             }
         }
 
