@@ -192,11 +192,16 @@ namespace JSD100SetIP
         // connects to the selected device and enables the controls
         private void usbDeviceListSelChng(object sender, SelectionChangedEventArgs e)
         {
-            // Selection becomes null when the list empties or is cleared. Controls are left as
-            // they are.
+            // Selection becomes null when the list empties or is cleared. The controls that act on
+            // the device are disabled again until a device is selected.
             if (usbDeviceList.SelectedItem == null)
             {
                 UsbDeviceNotFoundTxtBlk.Visibility = Visibility.Visible;
+                foreach (Control control in new Control[] { SetIpBtn, AddressBox, SubMaskBox, GatewayBox, HostNameBox,
+                    UnitSerialNumberBox, SetHostName, SetSerialNumber, RefreshBtn, SetDefaultIpBtn, TestRS485Btn,
+                    CopyFlashBtn, Setup485Btn, TestFlashBtn, SetAutoIpBtn, SetTimeBtn, CopyToSdBtn, GetDiStatusBtn,
+                    TemperatureBtn, SetAesUpdateRateBtn, AesEntryBox, LogEntryBox, LogEntryBtn })
+                    control.IsEnabled = false;
                 return;
             }
 
@@ -571,8 +576,9 @@ namespace JSD100SetIP
             string rx = null;
             usbDevice.Read(ref rx);
 
-            // A reply shorter than three characters is treated as a failure.
-            if (rx.Length < 3)
+            // A reply shorter than three characters, or one that is not a number, is treated as a
+            // failure.
+            if (rx.Length < 3 || !double.TryParse(rx, out elapsedSecs))
             {
                 TestResultTxtBlk.Foreground = Brushes.Red;
                 TestResultTxtBlk.Text = "Set Time Failed :" + rx;
@@ -581,7 +587,6 @@ namespace JSD100SetIP
             {
                 // The device replies with its time in epoch seconds, which is turned back into a date
                 // for display.
-                elapsedSecs = System.Convert.ToDouble(rx);
                 DateTime s = new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(elapsedSecs);
 
                 TestResultTxtBlk.Foreground = Brushes.Blue;
@@ -671,12 +676,20 @@ namespace JSD100SetIP
             usbDevice.Send(tx);
             usbDevice.Read(ref rx);
 
-            // The reading comes in hundredths of a degree, so "2150" is shown as 21.5 °C.
-            convertTemp = System.Convert.ToDouble(rx);
-            convertTemp /= 100.0;
+            // The reading comes in hundredths of a degree, so "2150" is shown as 21.5 °C. A reply
+            // that is not a number is shown as a failure.
+            if (!double.TryParse(rx, out convertTemp))
+            {
+                TestResultTxtBlk.Foreground = Brushes.Red;
+                TestResultTxtBlk.Text = "Temperature Failed :" + rx;
+            }
+            else
+            {
+                convertTemp /= 100.0;
 
-            TestResultTxtBlk.Foreground = Brushes.Blue;
-            TestResultTxtBlk.Text = convertTemp.ToString() + " °C";
+                TestResultTxtBlk.Foreground = Brushes.Blue;
+                TestResultTxtBlk.Text = convertTemp.ToString() + " °C";
+            }
 
             usbDeviceList.Focus();
         }
@@ -717,11 +730,11 @@ namespace JSD100SetIP
             // check for numerical value
             try
             {
-                // This call only checks the format, so empty or non-numeric text is rejected. The
-                // text is then sent exactly as typed.
+                // This call only checks the format, so empty, non-numeric or too large text is
+                // rejected. The text is then sent exactly as typed.
                 System.Convert.ToInt32(AesEntryBox.Text);
             }
-            catch (FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
                 TestResultTxtBlk.Foreground = Brushes.Red;
                 TestResultTxtBlk.Text = "Value must be numerical.";
@@ -745,7 +758,7 @@ namespace JSD100SetIP
             usbDevice.Send(tx);
             // The current timeout is kept in _UsbReadTimeout and put back after the save reply.
             _UsbReadTimeout = usbDevice.ReadTimeout;
-            usbDevice.ReadTimeout = cUsbReadtimeout;
+            usbDevice.ReadTimeout = cUsbReadTimeoutCopyPic;
             usbDevice.Read(ref rx);
             usbDevice.ReadTimeout = _UsbReadTimeout;
 
