@@ -512,17 +512,7 @@ namespace JSD100Lib.Model
             {
                 JSDDataSource.Instance.LogSystemMessage(String.Format("Saving configuration to file '{0}'", Path.GetFileName(filepath)));
 
-                // The old file is replaced only once the new one is written, so a failed save
-                // keeps it.
-                using (FileStream stream = new FileStream(filepath + ".tmp", FileMode.Create))
-                {
-                    _serializer.Serialize(stream, this);
-                }
-                if (File.Exists(filepath))
-                {
-                    File.Delete(filepath);
-                }
-                File.Move(filepath + ".tmp", filepath);
+                JSDDataSource.SaveFile(filepath, _serializer, this);
                 IsDirty = false;
             }
             catch (Exception e)

@@ -213,22 +213,28 @@ namespace JSD100Lib.Model
                 // Must run before Serialize, because _auditoriums is NonSerialized and only the
                 // copied list reaches the file.
                 PrepareForSerialization();
-                using (FileStream stream = new FileStream(DataFilePath + ".tmp", FileMode.Create))
-                {
-                    _serializer.Serialize(stream, this);
-                }
-                // The old file is replaced only once the new one is written, so a failed save
-                // keeps the previous settings.
-                if (File.Exists(DataFilePath))
-                {
-                    File.Delete(DataFilePath);
-                }
-                File.Move(DataFilePath + ".tmp", DataFilePath);
+                SaveFile(DataFilePath, _serializer, this);
             }
             catch (Exception ex)
             {
                 MessageBox.Show(string.Format(Resources.ErrorMsg_CouldNotSave, ex.Message), Resources.ErrorTitle_CouldNotSave, MessageBoxButton.OK, MessageBoxImage.Hand);
             }
+        }
+
+        /// <summary>
+        /// The old file is replaced only once the new one is written, so a failed save keeps it.
+        /// </summary>
+        internal static void SaveFile(string filepath, BinaryFormatter serializer, object graph)
+        {
+            using (FileStream stream = new FileStream(filepath + ".tmp", FileMode.Create))
+            {
+                serializer.Serialize(stream, graph);
+            }
+            if (File.Exists(filepath))
+            {
+                File.Delete(filepath);
+            }
+            File.Move(filepath + ".tmp", filepath);
         }
 
         private void PrepareForSerialization()
