@@ -192,6 +192,10 @@ namespace JSD100SetIP
         // connects to the selected device and enables the controls
         private void usbDeviceListSelChng(object sender, SelectionChangedEventArgs e)
         {
+            // The device selected before is disconnected, so that its USB handle is closed.
+            foreach (UsbDevice removed in e.RemovedItems)
+                removed.Disconnect();
+
             // Selection becomes null when the list empties or is cleared. The controls that act on
             // the device are disabled again until a device is selected.
             if (usbDeviceList.SelectedItem == null)
